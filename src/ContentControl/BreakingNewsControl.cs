@@ -14,7 +14,7 @@ using Cyravex.Windows.Controls.Button;
 
 namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
 {
-    public class BreakingNewsControl : TextBox
+    public class BreakingNewsControl : System.Windows.Controls.TextBox
     {
         public static readonly DependencyProperty NewsTitleProperty;
         public static readonly DependencyProperty NewsContentProperty;
@@ -71,7 +71,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
             base.OnApplyTemplate();
             // Each template application hooks the Click event of that template's button to
             // onHideNews.
-            this.GetTemplateChild<IconButton>(HideNews).RegistControlEvent(ButtonBase.ClickEvent, onHideNews, true);
+            this.GetTemplateChild<Cyravex.Windows.Controls.Button.IconButton>(HideNews).RegistControlEvent(ButtonBase.ClickEvent, onHideNews, true);
         }
 
         private void onHideNews()

@@ -32,10 +32,6 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         public virtual void VisitForRender(XElement rootElement, XElement transformElement)
         {
             VisitUiElement(rootElement, transformElement);
-            foreach (var element in rootElement.Elements())
-            {
-                VisitUiElement(element, transformElement);
-            }
         }
         protected virtual void VisitImage(XElement element, XElement transformElement)
         {
