@@ -38,25 +38,25 @@ namespace Cyravex.Base.Windows.SelectionTool.Tests
         [Fact]
         public void ArticleProductProductTypeAndOrderNumberBecomeItems()
         {
-            var fromArticle = Convert(new Article { Mlfb = "6ES7214-1AG40-0XB0", Type = "Article" });
-            Assert.Equal(("6ES7214-1AG40-0XB0", "Article"), (fromArticle.Id, fromArticle.Type));
+            var fromArticle = Convert(new Article { Mlfb = "1CX2100-4AA10-0AB0", Type = "Article" });
+            Assert.Equal(("1CX2100-4AA10-0AB0", "Article"), (fromArticle.Id, fromArticle.Type));
 
-            var fromProduct = Convert(new Product { ProductType = "S7-1200", Type = "Product" });
-            Assert.Equal(("S7-1200", "Product"), (fromProduct.Id, fromProduct.Type));
+            var fromProduct = Convert(new Product { ProductType = "CX-100", Type = "Product" });
+            Assert.Equal(("CX-100", "Product"), (fromProduct.Id, fromProduct.Type));
 
             var fromProductType = Convert(new ProductType());
             Assert.Equal(("PT-1", "Family"), (fromProductType.Id, fromProductType.Type));
 
-            var fromString = Convert("6ES7214-1AG40-0XB0");
-            Assert.Equal(("6ES7214-1AG40-0XB0", string.Empty), (fromString.Id, fromString.Type));
+            var fromString = Convert("1CX2100-4AA10-0AB0");
+            Assert.Equal(("1CX2100-4AA10-0AB0", string.Empty), (fromString.Id, fromString.Type));
         }
 
         [Fact]
         public void AnArticleThatIsAlsoAProductIsReadAsArticle()
         {
-            var item = Convert(new ArticleAndProduct { Mlfb = "3RT2015-1BB41", Type = "Article" });
+            var item = Convert(new ArticleAndProduct { Mlfb = "1CX3010-2BB20", Type = "Article" });
 
-            Assert.Equal("3RT2015-1BB41", item.Id);
+            Assert.Equal("1CX3010-2BB20", item.Id);
         }
 
         [Fact]
