@@ -20,10 +20,12 @@ namespace Cyravex.Base.Windows.SelectionTool.Example
             catalog.AddText(ExampleModel.ArticleId, culture, ProductTextKind.Article, "Compact controller, 14 inputs, 10 outputs");
             catalog.AddProperty(ExampleModel.ArticleId, "DeviceFamilyText", new ValueWithUnit("CX-100", null));
             catalog.AddText("CX-100", culture, ProductTextKind.IdText, "CX-100 controller family");
+            var texts = new TextTable();
+            texts.Add("WlanDistanceCalculator.Units.Meter", " m");
 
             var locator = ServiceLocator.Current;
             locator.Register<IProductService>(catalog);
-            locator.Register<ITextAppComponent>(new TextTable());
+            locator.Register<ITextAppComponent>(texts);
             locator.Register<ILocaleAppComponent>(new LocaleAppComponent { CurrentCulture = culture });
             locator.Register<ICommercialService>(new CommercialService());
             locator.Register<IBreakingNewsService>(new BreakingNewsService());

@@ -6,22 +6,21 @@ namespace Cyravex.Shared.Units
 {
     public class ValueWithUnit
     {
+        private readonly object _value;
+        private readonly string _unit;
+
         public ValueWithUnit(object value, string unit)
         {
-            Value = value;
-            Unit = unit;
+            _value = value;
+            _unit = unit;
         }
 
-        public object Value { get; }
-
-        public string Unit { get; }
-
-        public bool IsNull => Value == null;
+        public bool IsNull => _value == null;
 
         public string AsString(IFormatProvider formatProvider, bool withUnit)
         {
-            var text = Convert.ToString(Value, formatProvider ?? CultureInfo.InvariantCulture);
-            return withUnit && !string.IsNullOrEmpty(Unit) ? text + " " + Unit : text;
+            var text = Convert.ToString(_value, formatProvider ?? CultureInfo.InvariantCulture);
+            return withUnit && !string.IsNullOrEmpty(_unit) ? text + " " + _unit : text;
         }
 
         /// <summary>The value without its unit.</summary>
