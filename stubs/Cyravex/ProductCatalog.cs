@@ -29,7 +29,7 @@ namespace Cyravex.Business.SelectionTool.Services
 
         public void AddProperty(string id, string propertyName, ValueWithUnit value)
         {
-            _properties[id + "|" + propertyName] = value;
+            _properties[PropertyKey(id, propertyName)] = value;
         }
 
         public string GetTextShort(string productId, CultureInfo culture) => Lookup(productId, culture, ProductTextKind.Short, productId);
@@ -52,7 +52,7 @@ namespace Cyravex.Business.SelectionTool.Services
         /// <summary>The stored value, or one that IsNull for an unknown property.</summary>
         public ValueWithUnit GetPropertyValueById(string id, string propertyName)
         {
-            return _properties.TryGetValue(id + "|" + propertyName, out var value) ? value : new ValueWithUnit(null, null);
+            return _properties.TryGetValue(PropertyKey(id, propertyName), out var value) ? value : new ValueWithUnit(null, null);
         }
 
         /// <summary>The stored text, or the fallback where none is stored.</summary>
@@ -64,6 +64,11 @@ namespace Cyravex.Business.SelectionTool.Services
         private static string TextKey(string id, CultureInfo culture, ProductTextKind kind)
         {
             return kind + "|" + culture?.Name + "|" + id;
+        }
+
+        private static string PropertyKey(string id, string propertyName)
+        {
+            return id + "|" + propertyName;
         }
     }
 }
