@@ -14,6 +14,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.IconButton
         public AdditionalCatalogInfoButton()
         {
             InitializeComponent();
+            Loaded += OnButtonLoaded;
             Unloaded += OnButtonUnloaded;
         }
 
@@ -21,6 +22,14 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.IconButton
         {
             get => (string)GetValue(AdditionalInfoDependencyProperty);
             set => SetValue(AdditionalInfoDependencyProperty, value);
+        }
+
+        private void OnButtonLoaded(object sender, RoutedEventArgs e)
+        {
+            Unloaded -= OnButtonUnloaded;
+            Unloaded += OnButtonUnloaded;
+            AdditionalcatalogInfoButton.Click -= OnIconButtonClick;
+            AdditionalcatalogInfoButton.Click += OnIconButtonClick;
         }
 
         private void OnButtonUnloaded(object sender, RoutedEventArgs e)

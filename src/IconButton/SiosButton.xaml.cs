@@ -17,6 +17,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.IconButton
         public SiosButton()
         {
             InitializeComponent();
+            Loaded += OnSiosButtonLoaded;
             Unloaded += OnSiosButtonUnloaded;
         }
 
@@ -54,6 +55,14 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.IconButton
 
             commercialService.OpenSupportSearchUrl(SiosObjectId, localeAppComponent.CurrentCulture);
             e.Handled = true;
+        }
+
+        private void OnSiosButtonLoaded(object sender, RoutedEventArgs e)
+        {
+            Unloaded -= OnSiosButtonUnloaded;
+            Unloaded += OnSiosButtonUnloaded;
+            SiosIconButton.Click -= OnIconButtonClick;
+            SiosIconButton.Click += OnIconButtonClick;
         }
 
         private void OnSiosButtonUnloaded(object sender, RoutedEventArgs e)

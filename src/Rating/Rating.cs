@@ -102,7 +102,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Rating
                 return;
             }
 
-            var currentPercentage = rating.Current / (double)rating.Maximum;
+            var currentPercentage = rating.Maximum == 0 ? 0d : rating.Current / (double)rating.Maximum;
             var percentagePerRating = 1d / rating.RatingCount;
             int fillRatings;
             if (currentPercentage < 0.05) //0 to 4,99% fill no rating circle

@@ -128,6 +128,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.TextBox
         {
             if (_clearButton == null)
             {
+                base.OnTextChanged(e);
                 return; //not initialized
             }
 
@@ -137,11 +138,12 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.TextBox
             {
                 _delayTimer?.Dispose();
 
-                _delayTimer = new Timer(delayTimer =>
+                Timer timer = null;
+                timer = _delayTimer = new Timer(delayTimer =>
                 {
                     OnUpdateTextAsSource();
 
-                    _delayTimer.Dispose();
+                    timer?.Dispose();
                     return;
 
                     void OnUpdateTextAsSource()
