@@ -242,7 +242,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             var formatted = new FormattedText(content ?? string.Empty, CultureInfo.CurrentCulture, 
                 FlowDirection.LeftToRight, new Typeface(fontFamily),
                 XamlRendererConverters.ConvertStringInDouble(drawingParameter.GetKeyValue("FontSize")),
-                (Brush)new BrushConverter().ConvertFrom(drawingParameter.GetKeyValue("Foreground")));
+                (Brush)new BrushConverter().ConvertFrom(drawingParameter.GetKeyValue("Foreground") ?? "Black"));
 
             if (!string.IsNullOrEmpty(drawingParameter.GetKeyValue("FontWeight")))
             {
@@ -253,7 +253,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
                 }
             }
 
-            formatted.SetFontStyle(FontStyles.Normal);
+            formatted.SetFontStyle(string.IsNullOrEmpty(drawingParameter.GetKeyValue("FontStyle")) ? FontStyles.Normal : (FontStyle)new FontStyleConverter().ConvertFromString(drawingParameter.GetKeyValue("FontStyle")));
 
             geo1 = formatted.BuildGeometry(new Point(0, 0));
 
@@ -363,10 +363,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         {
             var attributeValues = ReadAttributeNamesAndValues(currentElement, parentElement, xamlContentCustomizeProperties);
             var geometry = XamlRendererConverters.ConvertStringToGeometry(attributeValues.GetKeyValue("Data"));
-            var parentLeft = GetParentCanvasLeft(parentElement);
+            var parentLeft = currentElement.Attribute(XamlRenderer.AttributeKeys.CanvasLeft) == null ? GetParentCanvasLeft(parentElement) : 0;
             var left = XamlRendererConverters.ConvertStringInDouble(attributeValues.GetKeyValue(XamlRenderer.AttributeKeys.CanvasLeft));
             attributeValues.SetKeyValue(XamlRenderer.AttributeKeys.CanvasLeft, (parentLeft + left).ToString(CultureInfo.InvariantCulture));
-            var parentTop = GetParentCanvasTop(parentElement);
+            var parentTop = currentElement.Attribute(XamlRenderer.AttributeKeys.CanvasTop) == null ? GetParentCanvasTop(parentElement) : 0;
             var top = XamlRendererConverters.ConvertStringInDouble(attributeValues.GetKeyValue(XamlRenderer.AttributeKeys.CanvasTop));
             attributeValues.SetKeyValue(XamlRenderer.AttributeKeys.CanvasTop, (parentTop + top).ToString(CultureInfo.InvariantCulture));
             var translateTransform = new TranslateTransform
@@ -483,6 +483,8 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
                     case AttributeKeys.Tag:
                     case AttributeKeys.Xmlns:
                     case AttributeKeys.X:
+                    case AttributeKeys.Margin:
+                    case AttributeKeys.Orientation:
                         break;
                     case AttributeKeys.Angle:
                         resultDictionary.SetKeyValue(AttributeKeys.Angle, attribute.Value);
@@ -893,7 +895,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             xamlVisitorDraw.VisitForRender(parentFirstPass, parentSecondPass);
             SetScaleTransformation();
 
-            XamlRendererCache.AddToCache(DrawActions, XamlContent, XamlContentCustomizeProperties);
+            XamlRendererCache.AddToCache(DrawActions.ToList(), XamlContent, XamlContentCustomizeProperties);
 	    }
         
         Dictionary<string, string> ReadAttributeNamesAndValues(XElement currentElement, XElement parentElement, IEnumerable<XamlRendererCustomizeProperty> xamlContentCustomizeProperties)

@@ -8,25 +8,25 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
     public static class XamlRendererCache
     {
         [System.ThreadStatic]
-        private static Dictionary<int, IEnumerable<IDrawObject>> _xamlCache;
+        private static Dictionary<string, IEnumerable<IDrawObject>> _xamlCache;
 
-        private static Dictionary<int, IEnumerable<IDrawObject>> GetCache()
+        private static Dictionary<string, IEnumerable<IDrawObject>> GetCache()
         {
-            return (_xamlCache = _xamlCache ?? new Dictionary<int, IEnumerable<IDrawObject>>());
+            return (_xamlCache = _xamlCache ?? new Dictionary<string, IEnumerable<IDrawObject>>());
         }
 
         internal static void AddToCache(IEnumerable<IDrawObject> drawActions, XElement xamlContent,
             IEnumerable<XamlRendererCustomizeProperty> xamlContentCustomizeProperties)
         {
-            var hash = 0;
+            var hash = string.Empty;
             if (xamlContentCustomizeProperties != null)
             {
                 hash =
-                    xamlContentCustomizeProperties.Aggregate(0,
+                    xamlContentCustomizeProperties.Aggregate(string.Empty,
                         (current, xamlRendererCustomizeProperty) =>
-                            current ^ xamlRendererCustomizeProperty.GetHashCode());
+                            current + "\0" + xamlRendererCustomizeProperty.Attribute + "\0" + xamlRendererCustomizeProperty.PropertyName + "\0" + xamlRendererCustomizeProperty.PropertyValue);
             }
-            var xamlHash = xamlContent.ToString().GetHashCode() ^ hash;
+            var xamlHash = xamlContent.ToString() + hash;
             GetCache().Add(xamlHash, drawActions);
         }
 
@@ -38,15 +38,15 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         internal static IEnumerable<IDrawObject> GetFromCache(XElement xamlContent,
             IEnumerable<XamlRendererCustomizeProperty> xamlContentCustomizeProperties)
         {
-            var hash = 0;
+            var hash = string.Empty;
             if (xamlContentCustomizeProperties != null)
             {
                 hash =
-                    xamlContentCustomizeProperties.Aggregate(0,
+                    xamlContentCustomizeProperties.Aggregate(string.Empty,
                         (current, xamlRendererCustomizeProperty) =>
-                            current ^ xamlRendererCustomizeProperty.GetHashCode());
+                            current + "\0" + xamlRendererCustomizeProperty.Attribute + "\0" + xamlRendererCustomizeProperty.PropertyName + "\0" + xamlRendererCustomizeProperty.PropertyValue);
             }
-            var xamlHash = xamlContent.ToString().GetHashCode() ^ hash;
+            var xamlHash = xamlContent.ToString() + hash;
             if (GetCache().ContainsKey(xamlHash))
             {
                 return GetCache()[xamlHash];

@@ -83,7 +83,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
 
         protected override void VisitRotateTransform(XElement element, XElement transformElement)
         {
-            transformElement.Add(element);
+            transformElement.Add(CopyElementWithoutChildren(element));
             base.VisitRotateTransform(element, transformElement);
         }
     }

@@ -69,6 +69,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Tests
             Assert.Same(drawObjects, getFromCache(XElement.Parse(drawing.ToString()), new[] { new XamlRendererCustomizeProperty("Fill", "cache-test", "Red") }));
             Assert.Null(getFromCache(drawing, new[] { new XamlRendererCustomizeProperty("Fill", "cache-test", "Blue") }));
             Assert.Null(getFromCache(drawing, null));
+
+            var red = new XamlRendererCustomizeProperty("Fill", "cache-test", "Red");
+            addToCache(new List<IDrawObject>(), drawing, new[] { red, red });
+            Assert.Null(getFromCache(drawing, null));
         }
     }
 }
