@@ -56,6 +56,8 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
 
         private void OnDotCircleIndicatorLoaded(object sender, RoutedEventArgs args)
         {
+            Unloaded -= OnDotCircleIndicatorUnloaded;
+            Unloaded += OnDotCircleIndicatorUnloaded;
             DefineDotCircles();
             RegistBusyIndicatorActions();
         }

@@ -5,7 +5,8 @@
  * CollectionChanged, which selects or deselects the matching ListBox items. Each direction
  * detaches the other handler while it writes, so an update is not echoed back. A full resync is
  * replayed as an Add of the whole collection, and it waits for Loaded if the control is not
- * loaded. Both directions use _businessContainer, so OnApplyTemplate must run before any sync.
+ * loaded. Both directions use _businessContainer, so OnApplyTemplate must run before any sync; a
+ * collection change before it is skipped, and the replay at Loaded brings it over.
  */
 using System;
 using System.Collections;
@@ -68,8 +69,9 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
 
         public GhostExtendedListBox()
         {
-            // The constructor subscribes only to Unloaded. The selection handlers are attached in
-            // OnApplyTemplate and in OnSelectedItemsPropertyChanged.
+            // The constructor subscribes only to Loaded and Unloaded. The selection handlers are
+            // attached in OnApplyTemplate and in OnSelectedItemsPropertyChanged, and again at Loaded.
+            Loaded += OnGhostExtendedListBoxLoaded;
             Unloaded += OnGhostExtendedListBoxUnloaded;
         }
 
@@ -166,6 +168,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         /// </summary>
         private void OnDataContextCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
+            if (_businessContainer == null)
+            {
+                return;
+            }
             _businessContainer.SelectionChanged -= OnGuiCollectionChanged;
             switch (SelectionMode)
             {
@@ -193,7 +199,27 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         }
 
         /// <summary>
-        /// Runs at most once, because it removes itself. It detaches both sync directions, so the
+        /// Attaches both sync directions and the Unloaded handler again after an Unloaded. Each
+        /// handler is removed first, so none is attached twice.
+        /// </summary>
+        private void OnGhostExtendedListBoxLoaded(object sender, RoutedEventArgs e)
+        {
+            Unloaded -= OnGhostExtendedListBoxUnloaded;
+            Unloaded += OnGhostExtendedListBoxUnloaded;
+            if (_businessContainer != null)
+            {
+                _businessContainer.SelectionChanged -= OnGuiCollectionChanged;
+                _businessContainer.SelectionChanged += OnGuiCollectionChanged;
+            }
+            if (SelectedItems != null)
+            {
+                UnRegisterCollectionChanged(SelectedItems);
+                RegisterCollectionChanged(SelectedItems);
+            }
+        }
+
+        /// <summary>
+        /// Runs once per load, because it removes itself. It detaches both sync directions, so the
         /// ListBox and the SelectedItems collection no longer call into this control.
         /// </summary>
         private void OnGhostExtendedListBoxUnloaded(object sender, RoutedEventArgs e)
@@ -278,8 +304,8 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         }
 
         /// <summary>
-        /// Subscribes to the new collection and then replays it into the ListBox. Setting null
-        /// returns before both steps.
+        /// Unsubscribes from the old collection, subscribes to the new one and then replays it into
+        /// the ListBox. Setting null returns before the last two steps.
         /// </summary>
         private static void OnSelectedItemsPropertyChanged(DependencyObject depObject, DependencyPropertyChangedEventArgs args)
         {
@@ -287,6 +313,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
             if (ghostList == null)
             {
                 return;
+            }
+            if (args.OldValue != null)
+            {
+                ghostList.UnRegisterCollectionChanged(args.OldValue);
             }
             if (args.NewValue == null)
             {
@@ -446,15 +476,12 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         /// <summary>
         /// SingleExtended updates the collection like Single but leaves SelectedItem untouched. It
         /// then trims the ListBox selection down to SelectedItems[0]. For example, with A selected,
-        /// Ctrl-clicking B gives the collection [B], and A is then deselected in the ListBox.
+        /// Ctrl-clicking B gives the collection [B], and A is then deselected in the ListBox. Of
+        /// several items added at once, as by Shift-click or select all, the first is kept.
         /// Deselecting with no added item clears both sides.
         /// </summary>
         private void UpdateDataContextBySingleExtended(SelectionChangedEventArgs args)
         {
-            if (args.AddedItems != null && args.AddedItems.Count > 1)
-            {
-                throw new Exception($"Selection mode of {nameof(GhostExtendedListBox)} is {GhostSelectionMode.Single}. It is not allwoed to have multi selection values.");
-            }
             if (args.AddedItems != null && args.AddedItems.Count > 0)
             {
                 if (SelectedItems.Count > 0)
@@ -480,10 +507,15 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         /// <summary>
         /// Deselects the containers of OldItems and selects those of NewItems. ContainerFromItem
         /// returns null for items without a generated container, and those items are skipped. A
-        /// Reset, such as Clear, carries neither list and changes nothing here.
+        /// Reset, such as Clear, carries neither list, so it clears the ListBox selection and
+        /// selects what the collection still holds.
         /// </summary>
         private void UpdateGuiByMulti(NotifyCollectionChangedEventArgs args)
         {
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                _businessContainer.UnselectAll();
+            }
             var oldItems = args.OldItems ?? new List<object>();
             foreach (object oldItem in oldItems)
             {
@@ -494,7 +526,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
                 }
             }
             // NewItems is copied first. In a replay it is the SelectedItems collection itself.
-            var newItems = (args.NewItems ?? new List<object>()).Cast<object>().ToList();
+            var newItems = ((args.Action == NotifyCollectionChangedAction.Reset ? SelectedItems : args.NewItems) ?? new List<object>()).Cast<object>().ToList();
             foreach (object newItem in newItems)
             {
                 var uiItem = (ListBoxItem) _businessContainer.ItemContainerGenerator.ContainerFromItem(newItem);

@@ -1,9 +1,9 @@
 /*
  * Shows a busy state whenever the Content of a watched ContentControl changes, and hides it once
  * the dispatcher has gone idle and an extra delay has passed. Setting TargetControl moves a
- * value-changed listener on Content from the old control to the new one. Each change sets IsBusy
- * and queues work at ContextIdle priority. That work either clears IsBusy at once when the delay
- * is zero, or starts the one shared timer, whose Tick clears it.
+ * value-changed listener on Content from the old control to the new one. Each change sets IsBusy,
+ * stops the timer and queues work at ContextIdle priority. That work either clears IsBusy at once
+ * when the delay is zero, or starts the one shared timer, whose Tick clears it.
  */
 using System;
 using System.ComponentModel;
@@ -59,6 +59,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
             var control = sender as System.Windows.Controls.ContentControl;
 
             IsBusy = true;
+            _busyDelay.Stop();
 
             if (control == null)
             {
