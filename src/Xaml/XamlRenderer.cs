@@ -232,7 +232,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             DrawActions.Add(ellipse);
         }
 
-        FormattedText CreateFormattetText(Dictionary<string, string> drawingParameter, string content, out Geometry geo1)
+        FormattedText CreateFormattedText(Dictionary<string, string> drawingParameter, string content, out Geometry textGeometry)
         {
             var fontFamily = drawingParameter.GetKeyValue("FontFamily");
             if (string.IsNullOrEmpty(fontFamily))
@@ -255,7 +255,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
 
             formatted.SetFontStyle(string.IsNullOrEmpty(drawingParameter.GetKeyValue("FontStyle")) ? FontStyles.Normal : (FontStyle)new FontStyleConverter().ConvertFromString(drawingParameter.GetKeyValue("FontStyle")));
 
-            geo1 = formatted.BuildGeometry(new Point(0, 0));
+            textGeometry = formatted.BuildGeometry(new Point(0, 0));
 
             return formatted;
         }
@@ -319,7 +319,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         {
             var attributeValues = ReadAttributeNamesAndValues(currentElement, parentElement, xamlContentCustomizeProperties);
             Geometry textGeometry;
-            var formattedText = CreateFormattetText(attributeValues, attributeValues.GetKeyValue("Content"), out textGeometry);
+            var formattedText = CreateFormattedText(attributeValues, attributeValues.GetKeyValue("Content"), out textGeometry);
             RotateTransform rotate = null;
             var rotateAttribute = currentElement.Elements().Where(elem => elem.Name.LocalName == "RotateTransform").Select(elem => elem.Attribute("Angle")).FirstOrDefault();
             if (rotateAttribute != null)
@@ -473,7 +473,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             DrawActions.Add(stackPanel);
         }
 
-        void CustomizeWitAttributes(XElement element, XElement parentElement, Dictionary<string, string> resultDictionary, out Dictionary<string, string> styleDictionary)
+        void CustomizeWithAttributes(XElement element, XElement parentElement, Dictionary<string, string> resultDictionary, out Dictionary<string, string> styleDictionary)
         {
             styleDictionary = new Dictionary<string, string>();
             foreach (var attribute in element.Attributes())
@@ -742,16 +742,16 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
 
         public void FilterCanvasResource(XElement currentElement)
         {
-            var ele1 = currentElement;
-            while (ele1 != null && ele1.HasElements)
+            var leafElement = currentElement;
+            while (leafElement != null && leafElement.HasElements)
             {
-                ele1 = ele1.Elements().FirstOrDefault();
+                leafElement = leafElement.Elements().FirstOrDefault();
             }
-            if (ele1 != null && ele1.Parent != null)
+            if (leafElement != null && leafElement.Parent != null)
             {
-                foreach (var d in ele1.Parent.Elements())
+                foreach (var siblingElement in leafElement.Parent.Elements())
                 {
-                    var attr = d.Attribute(XName.Get("Source"));
+                    var attr = siblingElement.Attribute(XName.Get("Source"));
                     if (attr != null)
                     {
                         XamlRendererStyles.GetInstance().AddElementToResourceDictionary(attr.Value);
@@ -869,10 +869,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             {
                 foreach (var drawObject in drawObjects)
                 {
-                    if (drawObject is DrawActionRectangle)
+                    if (drawObject is DrawActionRectangle actionRectangle)
                     {
-                        ((DrawActionRectangle) drawObject).XamlAreasContexts = XamlAreasContexts;
-                        ((DrawActionRectangle) drawObject).XamlRenderAreas = Areas;
+                        actionRectangle.XamlAreasContexts = XamlAreasContexts;
+                        actionRectangle.XamlRenderAreas = Areas;
                         drawObject.Draw(drawingContext);
                         continue;
                     }
@@ -903,7 +903,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             var customizeElementDictionary = new Dictionary<string, string>();
             Dictionary<string, string> styleDictionary;
             //Customize elements with element attributes
-            CustomizeWitAttributes(currentElement, parentElement, customizeElementDictionary, out styleDictionary);
+            CustomizeWithAttributes(currentElement, parentElement, customizeElementDictionary, out styleDictionary);
             //Customize elements with style resources
             CustomizeWithStyleResource(customizeElementDictionary, styleDictionary);
             //Customize elements with customize XamlContentCustomizeProperties(="Information")

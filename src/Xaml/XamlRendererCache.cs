@@ -18,16 +18,16 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         internal static void AddToCache(IEnumerable<IDrawObject> drawActions, XElement xamlContent,
             IEnumerable<XamlRendererCustomizeProperty> xamlContentCustomizeProperties)
         {
-            var hash = string.Empty;
+            var propertiesKey = string.Empty;
             if (xamlContentCustomizeProperties != null)
             {
-                hash =
+                propertiesKey =
                     xamlContentCustomizeProperties.Aggregate(string.Empty,
                         (current, xamlRendererCustomizeProperty) =>
                             current + "\0" + xamlRendererCustomizeProperty.Attribute + "\0" + xamlRendererCustomizeProperty.PropertyName + "\0" + xamlRendererCustomizeProperty.PropertyValue);
             }
-            var xamlHash = xamlContent.ToString() + hash;
-            GetCache().Add(xamlHash, drawActions);
+            var cacheKey = xamlContent.ToString() + propertiesKey;
+            GetCache().Add(cacheKey, drawActions);
         }
 
         public static void ClearCache()
@@ -38,18 +38,18 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
         internal static IEnumerable<IDrawObject> GetFromCache(XElement xamlContent,
             IEnumerable<XamlRendererCustomizeProperty> xamlContentCustomizeProperties)
         {
-            var hash = string.Empty;
+            var propertiesKey = string.Empty;
             if (xamlContentCustomizeProperties != null)
             {
-                hash =
+                propertiesKey =
                     xamlContentCustomizeProperties.Aggregate(string.Empty,
                         (current, xamlRendererCustomizeProperty) =>
                             current + "\0" + xamlRendererCustomizeProperty.Attribute + "\0" + xamlRendererCustomizeProperty.PropertyName + "\0" + xamlRendererCustomizeProperty.PropertyValue);
             }
-            var xamlHash = xamlContent.ToString() + hash;
-            if (GetCache().ContainsKey(xamlHash))
+            var cacheKey = xamlContent.ToString() + propertiesKey;
+            if (GetCache().ContainsKey(cacheKey))
             {
-                return GetCache()[xamlHash];
+                return GetCache()[cacheKey];
             }
             return null;
         }

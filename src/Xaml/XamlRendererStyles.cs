@@ -23,11 +23,11 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             _configuration = ServiceLocator.Current.GetInstance<IConfiguration>();
             _resourceDictionaries = new Dictionary<string, XElement>();
             _stylesDictionaries = new Dictionary<string, Dictionary<string, string>>();
-            var appDomain = AppDomain.CurrentDomain.BaseDirectory;
-            _location = Path.Combine(appDomain, ImageRootPath ?? "");
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            _location = Path.Combine(baseDirectory, DataFolderPath ?? "");
         }
 
-        public string ImageRootPath
+        public string DataFolderPath
         {
             get { return _configuration.DataFolderPath; }
         }
@@ -70,7 +70,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             return _stylesDictionaries.Keys.Contains(styleName) ? _stylesDictionaries.GetKeyValue(styleName) : ReadStyleFromResourceDictionary(styleName);
         }
 
-        private Dictionary<string, string> InterpetStyle(string styleName, XElement xElement)
+        private Dictionary<string, string> InterpretStyle(string styleName, XElement xElement)
         {
             var styleProperties = new Dictionary<string, string>();
             foreach (var setterElement in xElement.Elements())
@@ -95,7 +95,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
                 {
                     if (element.Attributes().Any(xAttribute => xAttribute.Name.LocalName == "Key" && xAttribute.Value == styleName))
                     {
-                        return InterpetStyle(styleName, element);
+                        return InterpretStyle(styleName, element);
                     }
                 }
             }
