@@ -70,11 +70,11 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         {
             base.OnApplyTemplate();
             // Each template application hooks the Click event of that template's button to
-            // onHideNews.
-            this.GetTemplateChild<Cyravex.Windows.Controls.Button.IconButton>(HideNews).RegistControlEvent(ButtonBase.ClickEvent, onHideNews, true);
+            // OnHideNews.
+            this.GetTemplateChild<Cyravex.Windows.Controls.Button.IconButton>(HideNews).RegistControlEvent(ButtonBase.ClickEvent, OnHideNews, true);
         }
 
-        private void onHideNews()
+        private void OnHideNews()
         {
             // The service is resolved at every click rather than once, so the registration current
             // at click time is used.

@@ -38,10 +38,10 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
             {
                 var ellipse = dotCircles[index];
                 var angleInRadians = Math.PI / 180 * (angle * index - 90);
-                var y = (radius * Math.Cos(angleInRadians)) + radius;
-                ellipse.SetValue(System.Windows.Controls.Canvas.LeftProperty, y - ellipse.Width / 2);
-                var x = radius * Math.Sin(angleInRadians) + radius;
-                ellipse.SetValue(System.Windows.Controls.Canvas.TopProperty, x - ellipse.Height / 2);
+                var x = (radius * Math.Cos(angleInRadians)) + radius;
+                ellipse.SetValue(System.Windows.Controls.Canvas.LeftProperty, x - ellipse.Width / 2);
+                var y = radius * Math.Sin(angleInRadians) + radius;
+                ellipse.SetValue(System.Windows.Controls.Canvas.TopProperty, y - ellipse.Height / 2);
 
                 ellipse.Visibility = Visibility.Visible;
 
@@ -74,7 +74,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
             }
         }
 
-        private void OnIsBusyChanged(ContentControl.BusyIndicator busyIndicator)
+        private void OnIsBusyChanged(BusyIndicator busyIndicator)
         {
             if (busyIndicator == null)
             {
@@ -111,14 +111,14 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         /// <summary>If this Dotcircle is nested in BusyIndicator then regist to BusyIndicator events</summary>
         private void RegistBusyIndicatorActions()
         {
-            var busyIndicator = this.TryFindParent<ContentControl.BusyIndicator>();
+            var busyIndicator = this.TryFindParent<BusyIndicator>();
 
             if (busyIndicator == null)
             {
                 return;
             }
 
-            busyIndicator.RegistControlEvent(ContentControl.BusyIndicator.IsBusyChangedEvent, () => OnIsBusyChanged(busyIndicator), true);
+            busyIndicator.RegistControlEvent(BusyIndicator.IsBusyChangedEvent, () => OnIsBusyChanged(busyIndicator), true);
             OnIsBusyChanged(busyIndicator);
         }
     }

@@ -224,12 +224,12 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.ContentControl
         /// </summary>
         private void OnGhostExtendedListBoxUnloaded(object sender, RoutedEventArgs e)
         {
-            var businesList = sender as GhostExtendedListBox;
-            if (businesList == null)
+            var ghostList = sender as GhostExtendedListBox;
+            if (ghostList == null)
             {
                 return;
             }
-            businesList.Unloaded -= OnGhostExtendedListBoxUnloaded;
+            ghostList.Unloaded -= OnGhostExtendedListBoxUnloaded;
             if (_businessContainer != null)
             {
                 _businessContainer.SelectionChanged -= OnGuiCollectionChanged;

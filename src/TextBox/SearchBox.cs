@@ -105,7 +105,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.TextBox
         {
             if (!AcceptsReturn)
             {
-                if (e.Key == Key.Return || e.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
                     UpdateTextBinding();
                 }
@@ -139,7 +139,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.TextBox
                 _delayTimer?.Dispose();
 
                 Timer timer = null;
-                timer = _delayTimer = new Timer(delayTimer =>
+                timer = _delayTimer = new Timer(state =>
                 {
                     OnUpdateTextAsSource();
 
