@@ -415,10 +415,7 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
                 var parentTop = GetParentCanvasTop(parentElement);
                 foreach (var point in points)
                 {
-                    var tmpPoint = point;
-                    tmpPoint.X = parentLeft + point.X;
-                    tmpPoint.Y = parentTop + point.Y;
-                    pointCollection.Add(tmpPoint);
+                    pointCollection.Add(new Point(parentLeft + point.X, parentTop + point.Y));
                 }
                 geometryContext.BeginFigure(pointCollection[0], true, true);
                 geometryContext.PolyLineTo(pointCollection, true, true);
@@ -802,10 +799,9 @@ namespace Cyravex.Base.Windows.SelectionTool.Controls.Xaml
             if (Areas.Any(item => (item.ActionXamlRenderer == null)))
                 return null;
 
-            var xamlRendererArea = Areas.FirstOrDefault(area =>
+            return Areas.FirstOrDefault(area =>
                 point.X >= area.StartX && point.Y >= area.StartY
                 && point.X <= area.StartX + area.Width && point.Y <= area.StartY + area.Height);
-            return xamlRendererArea;
         }
 
         protected override void OnPreviewMouseRightButtonDown(MouseButtonEventArgs e)
